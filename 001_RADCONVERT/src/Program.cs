@@ -16,6 +16,7 @@ namespace RAD_CONVERT
 
         static void Main(string[] args)
         {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             makeDailyAverageData();
         }
 

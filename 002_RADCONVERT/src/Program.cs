@@ -37,6 +37,7 @@ namespace RAD_CONVERT
         /// </summary>
         static void Main(string[] args)
         {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             removeRandom();
             test();
         }
