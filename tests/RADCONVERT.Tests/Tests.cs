@@ -142,7 +142,7 @@ namespace RADCONVERT.Tests
             Assert.Equal(run.Input.Count, random.Length);
             for (int i = 0; i < random.Length; i++)
             {
-                double[] row = random[i].Skip(2).Select(PartRun.Number).Prepend(0).Prepend(0).ToArray();
+                double[] row = random[i].Select((cell, k) => k == 0 ? 0 : PartRun.Number(cell)).ToArray();
                 Assert.Equal(new[] { run.Input[i][8], run.Input[i][9], run.Input[i][10] }.Select(PartRun.Number), row.Skip(2).Take(3));
                 Assert.Equal(row[2] - row[5], row[8], 9);
                 Assert.Equal(row[3] - row[6], row[9], 9);
