@@ -96,7 +96,7 @@ namespace RADCONVERT.Tests
             Assert.Equal(run.Days.Count, daily.Length);
             for (int d = 0; d < daily.Length; d++)
             {
-                var day = run.Input.Skip(d * 24).Take(24).ToArray();
+                var day = run.Input.GetRange(d * 24, 24);
                 Assert.Equal(day.Average(r => PartRun.Number(r[8])), PartRun.Number(daily[d][1]), 9);
                 Assert.Equal(day.Average(r => PartRun.Number(r[9])), PartRun.Number(daily[d][2]), 9);
                 double transmissivity = day.Select(r => PartRun.Number(r[10])).Where(v => v != 0).Average();
