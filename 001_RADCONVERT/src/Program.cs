@@ -209,7 +209,7 @@ namespace RAD_CONVERT
                 // 2000.
                 for (int i = 0; i < 7305; i++)
                 {
-                    WebClient wc = new WebClient();
+                    using WebClient wc = new WebClient();
 
                     Location loc = Location.Sapporo;
                     string html = wc.DownloadString("http://www.data.jma.go.jp/obd/stats/etrn/view/hourly_s1.php?prec_no=14&block_no=47412&year=" + time.Year + "&month=" + time.Month + "&day=" + time.Day + "&view=");
@@ -1546,7 +1546,7 @@ namespace RAD_CONVERT
                         ysrc.Add(double.Parse(texts[0]));
                         double[] tempArr = new double[i];
                         for (int j = 0; j < tempArr.Length; j++)
-                            tempArr[j] = double.Parse(texts[j]);
+                            tempArr[j] = double.Parse(texts[j + 1]);
                         xsrc.Add(tempArr);
                     }
                     double[] y = ysrc.ToArray();
@@ -1843,8 +1843,8 @@ namespace RAD_CONVERT
             int count = 0;
             while (true)
             {
-                // Generation covers 1981–2000; the generated arrays hold no Feb 29, since time
-                // skips nothing here, so count simply runs over 24 values per calendar day.
+                // Generation covers 1981–2000; the generated arrays hold no Feb 29, so a Feb 29
+                // row repeats Feb 28's 24 values and count runs over 24 values per other day.
                 if (time.Year == 2001)
                     break;
 
@@ -1885,6 +1885,8 @@ namespace RAD_CONVERT
                 double sumTemp = 0;
                 double sumRadi = 0;
                 double sumHumi = 0;
+                if (time.Month == 2 && time.Day == 29)
+                    count -= 24;
                 for (int j = 0; j < 24; j++)
                 {
                     sw2.Write("," + Temp[count].ToString("F1"));

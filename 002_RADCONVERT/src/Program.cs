@@ -160,7 +160,7 @@ namespace RAD_CONVERT
                 for (int j = 0; j < 365 * 20 + 5; j++)
                 {
                     // 毎回新しいWebClientが必要らしい
-                    System.Net.WebClient wc = new System.Net.WebClient();
+                    using System.Net.WebClient wc = new System.Net.WebClient();
 
                     // Webページのhtmlを取得（データはdataにstringで格納）
                     string data =
@@ -803,6 +803,8 @@ namespace RAD_CONVERT
                             at[dt.ToString("MMddHH")] += double.Parse(words[4]);
                         }
                         dt = dt.AddHours(1);
+                        if (dt.Month == 2 && dt.Day == 29)
+                            dt = dt.AddDays(1);
                     }
 
                     swAve.WriteLine("月日,時刻,乾球温度[C],絶対湿度[g/kg],大気透過率[-]");
@@ -1761,8 +1763,8 @@ namespace RAD_CONVERT
                   false, Encoding.GetEncoding("Shift_JIS")))
             {
                 // Only order 6 is fitted here. Reader i − 1 is ARData_CC6.csv, whose rows have
-                // seven values. The regressors taken are words[0…5], which include the target
-                // itself in column 0.
+                // seven values: the target in words[0], then its six lags in words[1…6] as the
+                // regressors.
                 for (int i = 6; i < 7; i++)
                 {
                     var listY = new List<double>();
@@ -1778,7 +1780,7 @@ namespace RAD_CONVERT
 
                         double[] ar = new double[i];
                         for (int j = 0; j < ar.Length; j++)
-                            ar[j] = double.Parse(words[j]);
+                            ar[j] = double.Parse(words[j + 1]);
 
                         listX.Add(ar);
                     }

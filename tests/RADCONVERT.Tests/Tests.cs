@@ -12,15 +12,15 @@ using Xunit;
 
 namespace RADCONVERT.Tests
 {
-    /// <summary>One run of a part's Main in a new working folder, on an outH_Rad_Trend.csv of
-    /// whole days from 1982-01-01 (no 29 February) and a 365-row UnryoRate.csv.</summary>
+    /// <summary>One run of a part's Main (or of the given stage of it) in a new working folder, on an
+    /// outH_Rad_Trend.csv of whole days from 1982-01-01 (no 29 February) and a 365-row UnryoRate.csv.</summary>
     public abstract class PartRun : IDisposable
     {
         public readonly string Folder = Directory.CreateTempSubdirectory("radconvert").FullName;
         public readonly List<string[]> Input = new List<string[]>();
         public readonly List<DateTime> Days = new List<DateTime>();
 
-        protected PartRun(string part, int days)
+        protected PartRun(string part, int days, string stage = null)
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             Random random = new Random(1);
@@ -49,7 +49,10 @@ namespace RADCONVERT.Tests
             {
                 Directory.SetCurrentDirectory(Folder);
                 CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-                Assembly.Load(part).EntryPoint.Invoke(null, new object[] { new string[0] });
+                if (stage == null)
+                    Assembly.Load(part).EntryPoint.Invoke(null, new object[] { new string[0] });
+                else
+                    Assembly.Load(part).GetType("RAD_CONVERT.Program").GetMethod(stage, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             }
             finally
             {
@@ -81,6 +84,12 @@ namespace RADCONVERT.Tests
     public class Run002 : PartRun
     {
         public Run002() : base("002_RADCONVERT", 10) { }
+    }
+
+    /// <summary>002's own makeDailyAverageData, which its Main doesn't start, on Run001's days.</summary>
+    public class Run002DailyAverage : PartRun
+    {
+        public Run002DailyAverage() : base("002_RADCONVERT", 790, "makeDailyAverageData") { }
     }
 
     public class Part001Tests : IClassFixture<Run001>
@@ -175,6 +184,27 @@ namespace RADCONVERT.Tests
             var hourlyCloud = result.GroupBy(r => r[0]).ToDictionary(g => g.Key, g => g.Select(r => r[9].Trim()).Distinct().ToArray());
             foreach (string[] day in days.Where(r => hourlyCloud.ContainsKey(r[0])))
                 Assert.Equal(hourlyCloud[day[0]].Length == 1 ? hourlyCloud[day[0]][0] : "5", day[1]);
+        }
+    }
+
+    public class Part002DailyAverageTests : IClassFixture<Run002DailyAverage>
+    {
+        readonly Run002DailyAverage run;
+
+        public Part002DailyAverageTests(Run002DailyAverage run) => this.run = run;
+
+        [Fact]
+        public void MakeDailyAverageDataSumsEachHourUnderItsOwnDateAfterALeapYearsFebruary()
+        {
+            var hours = run.Input.GroupBy(r => r[0].Substring(5) + "," + r[1]).ToDictionary(g => g.Key, g => g.ToArray());
+            string[][] hourlyAverage = run.Read("hourlyDataAVE.csv").Skip(1).ToArray();
+            Assert.Equal(8760, hourlyAverage.Length);
+            foreach (string[] slot in hourlyAverage)
+            {
+                string[][] rows = hours.GetValueOrDefault(slot[0] + "," + slot[1].Trim(), new string[0][]);
+                for (int column = 2; column <= 4; column++)
+                    Assert.Equal(rows.Sum(r => PartRun.Number(r[column + 6])) / 18, PartRun.Number(slot[column]), 9);
+            }
         }
     }
 
