@@ -211,7 +211,6 @@ namespace RAD_CONVERT
                 {
                     using WebClient wc = new WebClient();
 
-                    Location loc = Location.Sapporo;
                     string html = wc.DownloadString("http://www.data.jma.go.jp/obd/stats/etrn/view/hourly_s1.php?prec_no=14&block_no=47412&year=" + time.Year + "&month=" + time.Month + "&day=" + time.Day + "&view=");
 
                     string[] temp = html.Split(new char[] { '\n' });
@@ -440,7 +439,6 @@ namespace RAD_CONVERT
             //気象データの読み込み
             DateTime time = new DateTime(1981, 1, 1, 1, 0, 0);
 
-            Location loc = Location.Sapporo;
             Sun sun = new Sun(43, 3.5, 0, 141, 19.9, 0, 135, 0, 0);
 
             sun.Update(time);
@@ -455,9 +453,6 @@ namespace RAD_CONVERT
 
                 //日付と時刻は　１：００から始まり２４：００で終わる． 
                 string sLine;
-                DateTime tTime = new DateTime(1981, 1, 1, 1, 0, 0);
-                List<double> TempList = new List<double>();
-                List<double> HumiList = new List<double>();
 
                 while ((sLine = sr.ReadLine()) != null)
                 {
@@ -959,7 +954,6 @@ namespace RAD_CONVERT
         {
             //定数
             double[][] K1;
-            Location loc = Location.Sapporo;
 
             //札幌
             K1 = new double[10][]
@@ -1017,7 +1011,6 @@ namespace RAD_CONVERT
         {
 
             double[][] K1;
-            Location loc = Location.Sapporo;
 
             //札幌
             K1 = new double[10][]
@@ -1107,7 +1100,6 @@ namespace RAD_CONVERT
         {
             double dayDifferenceOfDBT;
             double dayDifferenceOfHRT;
-            Location loc = Location.Sapporo;
 
             dayDifferenceOfDBT = 5.084;
             dayDifferenceOfHRT = 0.364;
@@ -1223,7 +1215,6 @@ namespace RAD_CONVERT
             double hrtShift = -2.034;
             double hrtSwing = 0;
             double hrtSwingBase = 1;
-            Location loc = Location.Sapporo;
 
             double[] dailyDBTFFT;
             double[] dailyHRTFFT;
@@ -1568,7 +1559,6 @@ namespace RAD_CONVERT
         static void makeVARInputs()
         {
             double[][] K1;
-            Location loc = Location.Sapporo;
 
             K1 = new double[4][]
             {
@@ -1649,7 +1639,6 @@ namespace RAD_CONVERT
         {
             double[] param_DBT;
             double[] param_HRT;
-            Location loc = Location.Sapporo;
 
             param_DBT = new double[]
             {
@@ -1734,7 +1723,6 @@ namespace RAD_CONVERT
             DateTime time = new DateTime(1981, 1, 1, 0, 0, 0);
 
             //気象データの読み込み
-            Location loc = Location.Sapporo;
             Sun sun = new Sun(43, 3.5, 0, 141, 19.9, 0, 135, 0, 0);
 
             double[] Temp, Humi, Radi;

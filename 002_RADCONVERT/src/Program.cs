@@ -451,10 +451,7 @@ namespace RAD_CONVERT
                             "sin(太陽高度)[-], 計算成功[-], 大気透過率[-], 雲量");
 
                         string line;
-                        DateTime currentTime = new DateTime(1981, 1, 1, 1, 0, 0);
 
-                        List<double> aveAtmTrans = new List<double>();
-                        List<double> cloudNum = new List<double>();
                         while ((line = srOutH.ReadLine()) != null)
                         {
                             // unryoAll.csv must line up row for row with outH.csv. Both include 29
