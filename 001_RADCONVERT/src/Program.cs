@@ -701,7 +701,7 @@ namespace RAD_CONVERT
                     {
                         // Daily transmissivity is averaged over nonzero hours only; a day with no
                         // daylight hours divides by zero.
-                        swd.WriteLine(time.ToShortDateString() + "," + (ave1 / 24) + "," + (ave2 / 24) + "," + ((double)ave3 / ave4).ToString("F2"));
+                        swd.WriteLine(time.ToShortDateString() + "," + (ave1 / 24) + "," + (ave2 / 24) + "," + (ave3 / ave4).ToString("F2"));
                         ave3 = ave2 = ave1 = 0;
                         ave4 = 0;
                     }

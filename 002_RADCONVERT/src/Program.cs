@@ -273,7 +273,7 @@ namespace RAD_CONVERT
                         for (int i = 0; i < clear.Length; i++)
                         {
                             swCCRate.WriteLine((i + 1) + ", " + clear[i] + ", " + cloud[i] + ", " +
-                                ((double)clear[i] / (double)(clear[i] + cloud[i])));
+                                ((double)clear[i] / (clear[i] + cloud[i])));
                         }
                     }
                 }
@@ -398,8 +398,8 @@ namespace RAD_CONVERT
 
                     for (int i = 0; i < cToC.Length; i++)
                     {
-                        double p1 = (double)cToC[i] / (double)(cToC[i] + cToO[i]);
-                        double p2 = (double)oToO[i] / (double)(oToC[i] + oToO[i]);
+                        double p1 = (double)cToC[i] / (cToC[i] + cToO[i]);
+                        double p2 = (double)oToO[i] / (oToC[i] + oToO[i]);
                         // These are the stationary probabilities of the two-state chain. Example:
                         // p1 = 0.7, p2 = 0.8 gives inv1 = 0.2 / 0.5 = 0.4 and inv2 = 0.6.
                         double inv1 = (1 - p2) / (2 - p1 - p2);
