@@ -1482,7 +1482,7 @@ namespace RAD_CONVERT
 
                     // At most 7 lags are written. File n gets rows of a value followed by its n
                     // predecessors, walking back from the last daylight hour.
-                    int mmLength = Math.Min(endFlag - startFlag, 7);
+                    int mmLength = Math.Min(endFlag - startFlag, swt.Length);
 
                     for (int i = 1; i < mmLength + 1; i++)
                     {

@@ -1714,7 +1714,7 @@ namespace RAD_CONVERT
 
                         // Caps the order at 7 and at the span of valid hours. If a day has no
                         // valid cell, start and end stay 0 and no row is written.
-                        int limit = Math.Min(end - start, 7);
+                        int limit = Math.Min(end - start, swCC.Length);
 
                         // j = ARモデルのパラメータ数
                         for (int j = 1; j < limit + 1; j++)
