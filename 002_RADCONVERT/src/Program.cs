@@ -214,8 +214,8 @@ namespace RAD_CONVERT
 
                         // Day-of-year bins ignore 29 February, so the 20 years fold onto 365
                         // slots. doy starts at −1 so that the first midnight moves it to 0.
-                        int[] clear = new int[365];
                         int[] cloud = new int[365];
+                        int[] clear = new int[365];
 
                         string line;
                         // 年始からの日数
@@ -235,12 +235,12 @@ namespace RAD_CONVERT
                                         doy = 0;
                                 }
 
-                                // 晴れ
-                                if (int.Parse(words[2]) == 10)
-                                    clear[doy]++;
                                 // 曇り
-                                else
+                                if (int.Parse(words[2]) == 10)
                                     cloud[doy]++;
+                                // 晴れ
+                                else
+                                    clear[doy]++;
                             }
 
                             // ３時はちょっと分かりにくいので．
@@ -270,10 +270,10 @@ namespace RAD_CONVERT
                             }
                         }
 
-                        for (int i = 0; i < clear.Length; i++)
+                        for (int i = 0; i < cloud.Length; i++)
                         {
-                            swCCRate.WriteLine((i + 1) + ", " + clear[i] + ", " + cloud[i] + ", " +
-                                ((double)clear[i] / (clear[i] + cloud[i])));
+                            swCCRate.WriteLine((i + 1) + ", " + cloud[i] + ", " + clear[i] + ", " +
+                                ((double)cloud[i] / (cloud[i] + clear[i])));
                         }
                     }
                 }
@@ -287,7 +287,7 @@ namespace RAD_CONVERT
                     Encoding.GetEncoding("Shift_JIS")))
                 {
                     int cc = -1;
-                    bool allClear = false;
+                    bool unchanged = false;
                     int maxCC = 0;
                     // 1日ずつ進める．
                     DateTime dt = new DateTime(1981, 1, 1, 0, 0, 0);
@@ -302,20 +302,20 @@ namespace RAD_CONVERT
                         // 21 h.
                         if (words[1] == "3")
                         {
-                            allClear = true;
+                            unchanged = true;
                             cc = maxCC = int.Parse(words[2]);
                         }
                         else
                         {
                             if (cc != int.Parse(words[2]))
-                                allClear = false;
+                                unchanged = false;
                             maxCC = Math.Max(maxCC, int.Parse(words[2]));
                         }
 
 
                         if (words[1] == "21")
                         {
-                            if (allClear && cc == 10)
+                            if (unchanged && cc == 10)
                                 swDay.WriteLine(dt.ToShortDateString() + ",10");
                             else if (maxCC <= 9)
                                 swDay.WriteLine(dt.ToShortDateString() + ",0");
@@ -323,7 +323,7 @@ namespace RAD_CONVERT
                                 swDay.WriteLine(dt.ToShortDateString() + ",5");
 
                             cc = -1;
-                            allClear = false;
+                            unchanged = false;
                             maxCC = 0;
 
                             // 一日進める．
