@@ -99,20 +99,20 @@ namespace RAD_CONVERT
                                             // zero means the hour had no transmissivity value, so
                                             // it is written as a blank cell. makeARData_CC treats
                                             // that blank as a gap.
-                                            string S_U_UNGW = line.Split(',')[10];
-                                            if (double.Parse(S_U_UNGW) == 0)
-                                                S_U_UNGW = " ";
+                                            string residual = line.Split(',')[10];
+                                            if (double.Parse(residual) == 0)
+                                                residual = " ";
 
                                             if (cloudCover == 10)
                                             {
-                                                swCC10.Write("," + S_U_UNGW);
-                                                swCC00And10.Write("," + S_U_UNGW);
+                                                swCC10.Write("," + residual);
+                                                swCC00And10.Write("," + residual);
                                             }
 
                                             else if (cloudCover == 0)
                                             {
-                                                swCC00.Write("," + S_U_UNGW);
-                                                swCC00And10.Write("," + S_U_UNGW);
+                                                swCC00.Write("," + residual);
+                                                swCC00And10.Write("," + residual);
                                             }
                                         }
 
@@ -442,7 +442,7 @@ namespace RAD_CONVERT
                 using (StreamReader srOutH = new StreamReader("outH.csv",
                     Encoding.GetEncoding("Shift_JIS")))
                 {
-                    using (StreamReader srUnch = new StreamReader("unryoAll.csv",
+                    using (StreamReader srUnryoAll = new StreamReader("unryoAll.csv",
                         Encoding.GetEncoding("Shift_JIS")))
                     {
 
@@ -457,7 +457,7 @@ namespace RAD_CONVERT
                             // unryoAll.csv must line up row for row with outH.csv. Both include 29
                             // February, so they are read on every line even when that day is
                             // skipped.
-                            string cc = srUnch.ReadLine().Split(',')[2];
+                            string cc = srUnryoAll.ReadLine().Split(',')[2];
 
                             // 2月29日を除く
                             if (!((dt.Month == 2) && (dt.Day == 29)))
@@ -587,10 +587,10 @@ namespace RAD_CONVERT
                         + "移動平均乾球温度[C],移動平均絶対湿度[g/kg],移動平均大気透過率[-],"
                         + "補正後乾球温度[C],補正後絶対湿度[g/kg],補正後大気透過率[-],雲量");
 
-                    DateTime count = new DateTime(1981, 1, 1, 0, 0, 0);
-                    // code trails the read position by 4379 hours. Rows are written only for
+                    DateTime dt = new DateTime(1981, 1, 1, 0, 0, 0);
+                    // centreDt trails the read position by 4379 hours. Rows are written only for
                     // 1982–1999, so partial windows at the start are never output.
-                    DateTime code = count.AddHours(-(365 * 12 - 1));
+                    DateTime centreDt = dt.AddHours(-(365 * 12 - 1));
 
                     string line;
                     double sumD = 0;
@@ -600,13 +600,13 @@ namespace RAD_CONVERT
                     double[] dbts = new double[365 * 24 + 1];
                     double[] ws = new double[365 * 24 + 1];
                     double[] ats = new double[365 * 24 + 1];
-                    double[] valuns = new double[365 * 24 + 1];
+                    double[] valids = new double[365 * 24 + 1];
                     int[] css = new int[365 * 24 + 1];
 
                     int f = 0;
                     // g points at the slot 4381 ahead in the ring, which is the oldest entry and
                     // the one centred in the window. Once the ring has wrapped, that is the value
-                    // for `code`.
+                    // for `centreDt`.
                     int g = 365 * 12 + 1;
                     while ((line = srAtm.ReadLine()) != null)
                     {
@@ -629,63 +629,63 @@ namespace RAD_CONVERT
                         sumD -= dbts[f] / 2;
                         sumH -= ws[f] / 2;
                         sumA -= ats[f] / 2;
-                        sumN -= valuns[f] / 2;
+                        sumN -= valids[f] / 2;
 
                         sumD -= dbts[halfPos] / 2;
                         sumH -= ws[halfPos] / 2;
                         sumA -= ats[halfPos] / 2;
-                        sumN -= valuns[halfPos] / 2;
+                        sumN -= valids[halfPos] / 2;
 
                         dbts[f] = double.Parse(words[2]);
                         ws[f] = double.Parse(words[3]);
                         ats[f] = double.Parse(words[8]);
                         css[f] = int.Parse(words[9]);
 
-                        // valuns counts hours with transmissivity, so removeAT averages only valid
+                        // valids counts hours with transmissivity, so removeAT averages only valid
                         // hours. Zero rows stay zero in the corrected output.
                         if (double.Parse(words[8]) == 0)
-                            valuns[f] = 0;
+                            valids[f] = 0;
                         else
-                            valuns[f] = 1;
+                            valids[f] = 1;
 
                         sumD += dbts[f] / 2;
                         sumH += ws[f] / 2;
                         sumA += ats[f] / 2;
-                        sumN += valuns[f] / 2;
+                        sumN += valids[f] / 2;
 
 
 
                         sumD += dbts[halfPre] / 2;
                         sumH += ws[halfPre] / 2;
                         sumA += ats[halfPre] / 2;
-                        sumN += valuns[halfPre] / 2;
+                        sumN += valids[halfPre] / 2;
 
-                        if (1981 < code.Year && code.Year < 2000)
+                        if (1981 < centreDt.Year && centreDt.Year < 2000)
                         {
                             // 平均
                             double removeDBT = sumD / (365 * 24);
                             double removeW = sumH / (365 * 24);
                             double removeAT = sumA / sumN;
 
-                            double diffDBT = ats[g] - removeAT;
+                            double diffAT = ats[g] - removeAT;
                             if (ats[g] == 0)
-                                removeAT = diffDBT = 0;
+                                removeAT = diffAT = 0;
 
-                            swRemove.WriteLine(code.ToShortDateString() + ","
-                                + code.Hour + "," + dbts[g] + "," + ws[g] + ","
+                            swRemove.WriteLine(centreDt.ToShortDateString() + ","
+                                + centreDt.Hour + "," + dbts[g] + "," + ws[g] + ","
                                 + ats[g] + "," + removeDBT + "," + removeW
                                 + "," + removeAT + "," + (dbts[g] - removeDBT) + "," +
-                                (ws[g] - removeW) + "," + diffDBT + "," + css[g]);
+                                (ws[g] - removeW) + "," + diffAT + "," + css[g]);
                         }
 
-                        code = code.AddHours(1);
+                        centreDt = centreDt.AddHours(1);
                         // Both clocks skip 29 February so that every year holds exactly 8760 rows.
-                        if (code.Month == 2 && code.Day == 29)
-                            code = code.AddDays(1);
+                        if (centreDt.Month == 2 && centreDt.Day == 29)
+                            centreDt = centreDt.AddDays(1);
 
-                        count = count.AddHours(1);
-                        if (count.Month == 2 && count.Day == 29)
-                            count = count.AddDays(1);
+                        dt = dt.AddHours(1);
+                        if (dt.Month == 2 && dt.Day == 29)
+                            dt = dt.AddDays(1);
 
                         f++;
                         g++;
@@ -885,19 +885,19 @@ namespace RAD_CONVERT
         private static void makeHourlyAverageData()
         {
 
-            double[] dt365;
+            double[] dbt365;
             double[] hr365;
             double[] rad365;
             double[] cc365;
 
-            makeDailyDataWithFFT(out dt365, out hr365, out rad365, out cc365);
+            makeDailyDataWithFFT(out dbt365, out hr365, out rad365, out cc365);
 
             double[] dbtD;
             double[] hrtD;
             double[] radD;
             double[] ccD;
 
-            interpolate365Data(dt365, hr365, rad365, cc365,
+            interpolate365Data(dbt365, hr365, rad365, cc365,
                 out dbtD, out hrtD, out radD, out ccD);
 
             using (StreamWriter swHourly = new StreamWriter("hourlyDataAVE_RemoveSY.csv", false,
@@ -976,7 +976,7 @@ namespace RAD_CONVERT
                                 DateTime dt = new DateTime(1982, 1, 1, 0, 0, 0);
 
                                 // 日雲量を表す．
-                                int doy = -1;
+                                int dayCC = -1;
 
 
 
@@ -988,7 +988,7 @@ namespace RAD_CONVERT
                                     if (dt.Hour == 0)
                                     {
                                         string[] words2 = srUnryoDay.ReadLine().Split(',');
-                                        doy = int.Parse(words2[1]);       // 10と5と0がある．
+                                        dayCC = int.Parse(words2[1]);       // 10と5と0がある．
                                     }
 
                                     string[] words = line.Split(',');
@@ -999,13 +999,13 @@ namespace RAD_CONVERT
                                     {
                                         atm -= radD[i];
 
-                                        if (doy == 10)
+                                        if (dayCC == 10)
                                         {
                                             sumAT10[dt.Hour] += atm;
                                             numR10[dt.Hour]++;
                                         }
 
-                                        else if (doy == 0)
+                                        else if (dayCC == 0)
                                         {
                                             sumAT0[dt.Hour] += atm;
                                             numR0[dt.Hour]++;
@@ -1201,15 +1201,15 @@ namespace RAD_CONVERT
             double[] x = new double[num * 24];
             for (int i = 0; i < x.Length; i++)
                 x[i] = i;
-            double[] dbtSDB = CubicSpline.GetParameters(x365, dbtD);
-            double[] dbtSHC = CubicSpline.GetParameters(x365, hrtD);
-            double[] dbtSRD = CubicSpline.GetParameters(x365, radD);
-            double[] dbtSCC = CubicSpline.GetParameters(x365, ccD);
+            double[] dbtParams = CubicSpline.GetParameters(x365, dbtD);
+            double[] hrtParams = CubicSpline.GetParameters(x365, hrtD);
+            double[] radParams = CubicSpline.GetParameters(x365, radD);
+            double[] ccParams = CubicSpline.GetParameters(x365, ccD);
 
-            dbt = CubicSpline.Interpolate(x365, dbtD, dbtSDB, x);
-            hrt = CubicSpline.Interpolate(x365, hrtD, dbtSHC, x);
-            rad = CubicSpline.Interpolate(x365, radD, dbtSRD, x);
-            cc = CubicSpline.Interpolate(x365, ccD, dbtSCC, x);
+            dbt = CubicSpline.Interpolate(x365, dbtD, dbtParams, x);
+            hrt = CubicSpline.Interpolate(x365, hrtD, hrtParams, x);
+            rad = CubicSpline.Interpolate(x365, radD, radParams, x);
+            cc = CubicSpline.Interpolate(x365, ccD, ccParams, x);
         }
 
         private static void makeSwingCoefficient()
@@ -1219,17 +1219,17 @@ namespace RAD_CONVERT
             // 平均絶対湿度の日較差
             double diffMaxMinW = 0.364;
 
-            double[] dtDay;
+            double[] dbtDay;
             double[] hrDay;
             double[] radDay;
             double[] ccDay;
-            makeDailyDataWithFFT(out dtDay, out hrDay, out radDay, out ccDay);
+            makeDailyDataWithFFT(out dbtDay, out hrDay, out radDay, out ccDay);
 
             double[] dbtBase;
             double[] hrBase;
             double[] radBase;
             double[] ccBase;
-            interpolate365Data(dtDay, hrDay, radDay, ccDay,
+            interpolate365Data(dbtDay, hrDay, radDay, ccDay,
                 out dbtBase, out hrBase, out radBase, out ccBase);
 
             double[] dbt;
