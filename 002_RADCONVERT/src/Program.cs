@@ -1334,18 +1334,18 @@ namespace RAD_CONVERT
         /// </summary>
         private static void removeRandom()
         {
-            // These are fixed regression factors. randomer1 and randomer4 shift the daily mean
+            // These are fixed regression factors. dbtShift and hrtShift shift the daily mean
             // temperature and humidity in proportion to the day's transmissivity deviation.
-            // randomer2 and randomer3 scale the daily temperature swing as randomer2·dev +
-            // randomer3. randomer5 = 0 and randomer6 = 1 leave the humidity swing at its plain
-            // hourly shape.
-            double randomer1 = 0.723;
-            double randomer2 = 1.346;
-            double randomer3 = 1.343;
-            double randomer4 = -2.034;
+            // dbtSwing and dbtSwingBase scale the daily temperature swing as dbtSwing·dev +
+            // dbtSwingBase. hrtSwing = 0 and hrtSwingBase = 1 leave the humidity swing at its
+            // plain hourly shape.
+            double dbtShift = 0.723;
+            double dbtSwing = 1.346;
+            double dbtSwingBase = 1.343;
+            double hrtShift = -2.034;
 
-            double randomer5 = 0d;
-            double randomer6 = 1d;
+            double hrtSwing = 0d;
+            double hrtSwingBase = 1d;
 
 
             double[] dbtDay;
@@ -1371,7 +1371,7 @@ namespace RAD_CONVERT
             interpolate365Data(dbtDay, hrDay, radDay, ccDay,
                 out dbtBase, out hrBase, out radBase, out ccBase);
 
-            List<double> iA = new List<double>();
+            List<double> dailyDev = new List<double>();
 
             using (StreamReader srOrigin = new StreamReader("outH_Rad_Trend.csv",
                 Encoding.GetEncoding("Shift_JIS")))
@@ -1381,7 +1381,7 @@ namespace RAD_CONVERT
 
                 DateTime dt = new DateTime(1982, 1, 1, 0, 0, 0);
 
-                double swing = 0;
+                double sumDev = 0;
                 int num = 0;
 
                 string line;
@@ -1399,7 +1399,7 @@ namespace RAD_CONVERT
 
                     // Zero transmissivity marks hours without a valid value, such as night or a
                     // failed solve, so those hours are left out of the daily mean. If a whole day
-                    // has no valid hour, num stays 0 and swing / num gives NaN.
+                    // has no valid hour, num stays 0 and sumDev / num gives NaN.
                     if (atmr != 0)
                     {
                         // The expected hourly offset is weighted by the chance of an overcast day.
@@ -1407,14 +1407,14 @@ namespace RAD_CONVERT
                         // 40% of the clear one.
                         sumCoef = ccBase[j2] * cc10Hour[dt.Hour] + (1 - ccBase[j2]) * cc00Hour[dt.Hour];
                         // radDay is indexed per day (j2 / 24), not through the hourly spline.
-                        swing += atmr - (radDay[j2 / 24] + sumCoef);
+                        sumDev += atmr - (radDay[j2 / 24] + sumCoef);
                         num++;
                     }
 
                     if (dt.Hour == 23)
                     {
-                        iA.Add(swing / num);
-                        swing = num = 0;
+                        dailyDev.Add(sumDev / num);
+                        sumDev = num = 0;
                     }
 
                     j2++;
@@ -1427,24 +1427,24 @@ namespace RAD_CONVERT
                 }
             }
 
-            // dayOne holds one mean transmissivity deviation per day across every year read, so it
+            // dayDev holds one mean transmissivity deviation per day across every year read, so it
             // is longer than 365. The daily arrays below wrap with i % 365 to reuse the same
             // seasonal value each year.
-            double[] dayOne = iA.ToArray();
-            double[] dayDbt = new double[dayOne.Length];
-            double[] dayHr = new double[dayOne.Length];
-            double[] dayRad = new double[dayOne.Length];
-            double[] dayCC = new double[dayOne.Length];
+            double[] dayDev = dailyDev.ToArray();
+            double[] dayDbt = new double[dayDev.Length];
+            double[] dayHr = new double[dayDev.Length];
+            double[] dayRad = new double[dayDev.Length];
+            double[] dayCC = new double[dayDev.Length];
 
             for (int i = 0; i < dayDbt.Length; i++)
             {
-                dayDbt[i] = dbtDay[i % 365] + dayOne[i] * randomer1;
-                dayHr[i] = hrDay[i % 365] + dayOne[i] * randomer4;
+                dayDbt[i] = dbtDay[i % 365] + dayDev[i] * dbtShift;
+                dayHr[i] = hrDay[i % 365] + dayDev[i] * hrtShift;
                 dayRad[i] = radDay[i % 365];
                 dayCC[i] = ccDay[i % 365];
             }
 
-            // The splined base now spans every day in dayOne, not just one year. That makes
+            // The splined base now spans every day in dayDev, not just one year. That makes
             // dbtBase[j] valid for all j in the next loop, which does not wrap j.
             interpolate365Data(dayDbt, dayHr, dayRad, dayCC,
                 out dbtBase, out hrBase, out radBase, out ccBase);
@@ -1454,10 +1454,10 @@ namespace RAD_CONVERT
                 int daily = i / 24;
                 int hourly = i % 24;
 
-                // Adds the daily cycle scaled by that day's deviation. Example: dayOne = 0.1 gives
+                // Adds the daily cycle scaled by that day's deviation. Example: dayDev = 0.1 gives
                 // a temperature swing factor of 1.346·0.1 + 1.343 = 1.4776.
-                dbtBase[i] += dbtHour[hourly] * (randomer2 * dayOne[daily] + randomer3);
-                hrBase[i] += hrHour[hourly] * (randomer5 * dayOne[daily] + randomer6);
+                dbtBase[i] += dbtHour[hourly] * (dbtSwing * dayDev[daily] + dbtSwingBase);
+                hrBase[i] += hrHour[hourly] * (hrtSwing * dayDev[daily] + hrtSwingBase);
             }
 
             using (StreamWriter swRandom = new StreamWriter("random.csv", false, Encoding.GetEncoding("Shift_JIS")))
@@ -1809,11 +1809,11 @@ namespace RAD_CONVERT
         /// </summary>
         private static void makeVARInputs()
         {
-            double[] trend1Im = { 1.5794, 0.4146, 0.0894 };
-            double[] trend1Re = { 0, -0.0883, 0.1445 };
+            double[] trend1C = { 1.5794, 0.4146, 0.0894 };
+            double[] trend1S = { 0, -0.0883, 0.1445 };
 
-            double[] trend2Im = { 0.9420, -0.3845, -0.0669 };
-            double[] trend2Re = { 0, 0.3613, -0.0884 };
+            double[] trend2C = { 0.9420, -0.3845, -0.0669 };
+            double[] trend2S = { 0, 0.3613, -0.0884 };
 
 
             double[] dailyTrend1 = new double[365];
@@ -1822,15 +1822,15 @@ namespace RAD_CONVERT
             // 365日データから１年を作り出すための式の出力
             // trend1 = dbt
             // trend2 = 絶対湿度
-            for (int i = 0; i < trend1Im.Length; i++)
+            for (int i = 0; i < trend1C.Length; i++)
             {
                 double p = 2 * Math.PI * i / 365.0;
                 for (int t = 0; t < 365; t++)
                 {
                     double cos = Math.Cos(p * t);
                     double sin = Math.Sin(p * t);
-                    dailyTrend1[t] += trend1Im[i] * cos - trend1Re[i] * sin;
-                    dailyTrend2[t] += trend2Im[i] * cos - trend2Re[i] * sin;
+                    dailyTrend1[t] += trend1C[i] * cos - trend1S[i] * sin;
+                    dailyTrend2[t] += trend2C[i] * cos - trend2S[i] * sin;
                 }
             }
 
@@ -1879,8 +1879,8 @@ namespace RAD_CONVERT
         {
 
             // Row coefficients are ordered by lag as dbt(t−1), h(t−1), dbt(t−2), h(t−2), dbt(t−3),
-            // h(t−3). aArray2 predicts temperature and aArray1 predicts humidity.
-            double[] aArray2 = {
+            // h(t−3). dbtParam predicts temperature and hrtParam predicts humidity.
+            double[] dbtParam = {
                1.1385,
                0.0719,
                -0.0936,
@@ -1889,7 +1889,7 @@ namespace RAD_CONVERT
                -0.0268
             };
 
-            double[] aArray1 = {
+            double[] hrtParam = {
              0.0176,
              1.0087,
              0.0233,
@@ -1936,13 +1936,13 @@ namespace RAD_CONVERT
                             // dbt[i] is changed before h[i], but h[i]'s prediction uses only
                             // indices below i. The order of these two statements therefore does
                             // not matter.
-                            dbt[i] -= dbt[i - 1] * aArray2[0] + h[i - 1] * aArray2[1]
-                                + dbt[i - 2] * aArray2[2] + h[i - 2] * aArray2[3]
-                                + dbt[i - 3] * aArray2[4] + h[i - 3] * aArray2[5];
+                            dbt[i] -= dbt[i - 1] * dbtParam[0] + h[i - 1] * dbtParam[1]
+                                + dbt[i - 2] * dbtParam[2] + h[i - 2] * dbtParam[3]
+                                + dbt[i - 3] * dbtParam[4] + h[i - 3] * dbtParam[5];
 
-                            h[i] -= dbt[i - 1] * aArray1[0] + h[i - 1] * aArray1[1]
-                                + dbt[i - 2] * aArray1[2] + h[i - 2] * aArray1[3]
-                                + dbt[i - 3] * aArray1[4] + h[i - 3] * aArray1[5];
+                            h[i] -= dbt[i - 1] * hrtParam[0] + h[i - 1] * hrtParam[1]
+                                + dbt[i - 2] * hrtParam[2] + h[i - 2] * hrtParam[3]
+                                + dbt[i - 3] * hrtParam[4] + h[i - 3] * hrtParam[5];
                         }
 
                         // ここから9年の分を出す．
@@ -2006,25 +2006,25 @@ namespace RAD_CONVERT
                     {
                         if (i % 24 == 0)
                         {
-                            bool allClear = true;
+                            bool unchanged = true;
                             // In ccDay, true is treated as clear, which is cover 0. A day gets 0
                             // when all its hours are true, 10 when all are false, and 5 when they
                             // are mixed.
-                            bool end = ccDay[i];
+                            bool firstClear = ccDay[i];
                             for (int j = 1; j < 24; j++)
-                                if (end != ccDay[i + j])
-                                    allClear = false;
+                                if (firstClear != ccDay[i + j])
+                                    unchanged = false;
 
-                            int end2;
+                            int dayCC;
 
-                            if (!allClear)
-                                end2 = 5;
-                            else if (end)
-                                end2 = 0;
+                            if (!unchanged)
+                                dayCC = 5;
+                            else if (firstClear)
+                                dayCC = 0;
                             else
-                                end2 = 10;
+                                dayCC = 10;
 
-                            swDay.WriteLine(dt.ToShortDateString() + "," + end2);
+                            swDay.WriteLine(dt.ToShortDateString() + "," + dayCC);
                         }
 
                         if (!(sunSet.Day == dt.Day))
@@ -2058,13 +2058,13 @@ namespace RAD_CONVERT
                             swResult.Write("0,0,0,0,");
                         }
 
-                        int end3;
+                        int hourCC;
                         if (ccDay[i])
-                            end3 = 0;
+                            hourCC = 0;
                         else
-                            end3 = 10;
+                            hourCC = 10;
 
-                        swResult.WriteLine(end3);
+                        swResult.WriteLine(hourCC);
 
                         // 常に一時間経過させる．
                         dt = dt.AddHours(1);
