@@ -218,11 +218,11 @@ namespace RAD_CONVERT
                     for (int j = 0; j < 7; j++)
                     {
                         //フォーマットが変わっていなければ 128 + 3 * j 行目
-                        string[] data7 = temp[128 + j * 3].Split(new string[] { "</td><td class=\"data_0_0\">" }, StringSplitOptions.None);
+                        string[] cells = temp[128 + j * 3].Split(new string[] { "</td><td class=\"data_0_0\">" }, StringSplitOptions.None);
                         // Trailing '+' and '-' qualifiers are removed so the value can later be
                         // parsed as an integer.
-                        string url7 = data7[data7.Length - 2].TrimEnd(new char[] { '+', '-' });
-                        sw.WriteLine(time.ToShortDateString() + "," + ((1 + j) * 3) + "," + url7);
+                        string cc = cells[cells.Length - 2].TrimEnd(new char[] { '+', '-' });
+                        sw.WriteLine(time.ToShortDateString() + "," + ((1 + j) * 3) + "," + cc);
                     }
 
                     time = time.AddDays(1);
@@ -554,10 +554,10 @@ namespace RAD_CONVERT
             double atmTrans = Math.Pow(aTransmissivity, 1 / sinAltitude);
             directNormalRadiation = exRadiation * atmTrans;
             //散乱光の係数
-            double hot = (0.8672 + 0.7505 * sinAltitude)
+            double diffuseCoef = (0.8672 + 0.7505 * sinAltitude)
                 * Math.Pow(aTransmissivity, 0.421 / sinAltitude)
                 * Math.Pow(1 - Math.Pow(aTransmissivity, 1 / sinAltitude), 2.277);
-            diffuseHorizontalRadiation = exRadiation * sinAltitude * (hot / (1 + hot));
+            diffuseHorizontalRadiation = exRadiation * sinAltitude * (diffuseCoef / (1 + diffuseCoef));
         }
 
         #region 大気透過率にトレンドを認めない<なし>
@@ -1146,16 +1146,16 @@ namespace RAD_CONVERT
                     tempShift += (temp - hourDBT[count % 24]);
                     humiShift += (humi - hourHRT[count % 24]);
 
-                    double ctemp1 = double.Parse(row[10]);
+                    double ratr = double.Parse(row[10]);
 
-                    if (ctemp1 != 0)
+                    if (ratr != 0)
                     {
                         //雲量別の時刻変動を晴れの確率で重み付けする
                         double ccRad = dailyCCFFT2[count] * hourCC10[time.Hour] + (1 - dailyCCFFT2[count]) * hourCC00[time.Hour];
                         if (int.Parse(row[11]) == 10)
-                            ratrSum += ctemp1 - (dailyRadFFT2[count] + ccRad);
+                            ratrSum += ratr - (dailyRadFFT2[count] + ccRad);
                         else
-                            ratrSum += ctemp1 - (dailyRadFFT2[count] + ccRad);
+                            ratrSum += ratr - (dailyRadFFT2[count] + ccRad);
                         ratrCount++;
                     }
 
@@ -1616,21 +1616,21 @@ namespace RAD_CONVERT
         /// <returns>時刻別データ</returns>
         static double[] interpolateDailyData(double[] dailyData)
         {
-            double[] Temperature = new double[dailyData.Length + 2];
-            dailyData.CopyTo(Temperature, 1);
+            double[] Data = new double[dailyData.Length + 2];
+            dailyData.CopyTo(Data, 1);
             // Same wrap-around padding as interpolate365Data: the last day goes before the first
             // and the first day after the last.
-            Temperature[0] = Temperature[Temperature.Length - 2];
-            Temperature[Temperature.Length - 1] = Temperature[1];
+            Data[0] = Data[Data.Length - 2];
+            Data[Data.Length - 1] = Data[1];
 
             double[] X = new double[dailyData.Length + 2];
             double[] PlotX = new double[dailyData.Length * 24];
             for (int i = 0; i < X.Length; i++) { X[i] = -12 + (24 * i); }
             for (int i = 0; i < PlotX.Length; i++) { PlotX[i] = i; }
 
-            double[] X_DBT = CubicSpline.GetParameters(X, Temperature);
+            double[] Z_Data = CubicSpline.GetParameters(X, Data);
 
-            return CubicSpline.Interpolate(X, Temperature, X_DBT, PlotX);
+            return CubicSpline.Interpolate(X, Data, Z_Data, PlotX);
         }
         #endregion
 
