@@ -308,12 +308,12 @@ namespace RAD_CONVERT
                 using (StreamWriter sw1 = new StreamWriter("UnryoDay.csv", false, Encoding.GetEncoding("Shift_JIS"))) //日別の天気
                 {
 
-                    // tenki stays true only if every reading that day equals the first one; flag2
-                    // tracks the day's maximum.
-                    bool tenki = false; //ある日の雲量が一日中変わらないか
-                    int flag = -1;
+                    // unchanged stays true only if every reading that day equals the first one;
+                    // maxCC tracks the day's maximum.
+                    bool unchanged = false; //ある日の雲量が一日中変わらないか
+                    int firstCC = -1;
 
-                    int flag2 = 0;
+                    int maxCC = 0;
 
                     string allStr;
                     while ((allStr = sr.ReadLine()) != null)
@@ -324,30 +324,30 @@ namespace RAD_CONVERT
                         //０時から２時の間
                         if (tempStr[1] == "3")
                         {
-                            tenki = true;
-                            flag = flag2 = int.Parse(tempStr[2]);
+                            unchanged = true;
+                            firstCC = maxCC = int.Parse(tempStr[2]);
                         }
                         else
                         {
-                            if (flag != int.Parse(tempStr[2]))
-                                tenki = false;
-                            flag2 = Math.Max(flag2, int.Parse(tempStr[2]));
+                            if (firstCC != int.Parse(tempStr[2]))
+                                unchanged = false;
+                            maxCC = Math.Max(maxCC, int.Parse(tempStr[2]));
                         }
 
                         if (tempStr[1] == "21")
                         {
                             // Days are classed as 10 when overcast all day, 0 when no reading
                             // reaches 10, and 5 otherwise.
-                            if (tenki && flag == 10)
+                            if (unchanged && firstCC == 10)
                                 sw1.WriteLine(time.ToShortDateString() + ",10"); //曇りならフラグを立てる
-                            else if (flag2 <= 9)
+                            else if (maxCC <= 9)
                                 sw1.WriteLine(time.ToShortDateString() + ",0"); //非曇り
                             else
                                 sw1.WriteLine(time.ToShortDateString() + ",5"); //過渡
 
-                            flag = -1;
-                            tenki = false;
-                            flag2 = 0;
+                            firstCC = -1;
+                            unchanged = false;
+                            maxCC = 0;
                             time = time.AddDays(1);
                         }
                     }
@@ -360,13 +360,13 @@ namespace RAD_CONVERT
                 DateTime time = new DateTime(1981, 1, 1);
                 using (StreamWriter sw1 = new StreamWriter("UnryoTrans.csv", false, Encoding.GetEncoding("Shift_JIS"))) //晴れ曇りの推移
                 {
-                    int[] A = new int[365];
-                    int[] B = new int[365];
-                    int[] C = new int[365];
-                    int[] D = new int[365];
+                    int[] cToC = new int[365];
+                    int[] cToO = new int[365];
+                    int[] oToC = new int[365];
+                    int[] oToO = new int[365];
 
 
-                    bool oldCC = false;
+                    bool oldClear = false;
                     int count = 0;
 
                     string allStr;
@@ -380,21 +380,21 @@ namespace RAD_CONVERT
                         {
                             // "Clear" here means any cloud amount other than 10; only overcast 10
                             // counts as cloudy.
-                            bool newCC = int.Parse(tempStr[2]) == 10 ? false : true;
+                            bool newClear = int.Parse(tempStr[2]) == 10 ? false : true;
 
                             // The first reading of a day ("3" o'clock) is not counted as a
-                            // transition, so the pair that would cross midnight is excluded; oldCC
-                            // still carries the previous day's last value.
+                            // transition, so the pair that would cross midnight is excluded;
+                            // oldClear still carries the previous day's last value.
                             if (tempStr[1] != "3")
                             {
-                                if (oldCC && newCC)
-                                    A[count]++;
-                                else if (oldCC && newCC == false)
-                                    B[count]++;
-                                else if (oldCC == false && newCC)
-                                    C[count]++;
+                                if (oldClear && newClear)
+                                    cToC[count]++;
+                                else if (oldClear && newClear == false)
+                                    cToO[count]++;
+                                else if (oldClear == false && newClear)
+                                    oToC[count]++;
                                 else
-                                    D[count]++;
+                                    oToO[count]++;
                             }
 
                             // The day index advances on the last reading ("21") and wraps at 365,
@@ -406,7 +406,7 @@ namespace RAD_CONVERT
                                     count = 0;
                             }
 
-                            oldCC = newCC;
+                            oldClear = newClear;
                         }
 
                         if (tempStr[1] == "21")
@@ -415,17 +415,17 @@ namespace RAD_CONVERT
 
                     sw1.WriteLine("日付,晴れ→晴れ,晴れ→曇り,曇り→晴れ,曇り→曇り,(晴れ→晴れ)確率,(曇り→曇り)確率,不変分布（晴れ）,不変分布（曇り）");
 
-                    for (int i = 0; i < A.Length; i++)
+                    for (int i = 0; i < cToC.Length; i++)
                     {
                         // A bin with no transitions divides 0 by 0 and writes NaN.
-                        double prob1 = (double)A[i] / (A[i] + B[i]);
-                        double prob2 = (double)D[i] / (C[i] + D[i]);
+                        double prob1 = (double)cToC[i] / (cToC[i] + cToO[i]);
+                        double prob2 = (double)oToO[i] / (oToC[i] + oToO[i]);
                         // Stationary distribution of a two-state Markov chain: with p =
                         // P(clear→clear) and q = P(cloudy→cloudy), clear has weight (1-q)/(2-p-q).
                         // For example, p=0.8 and q=0.6 give 0.4/0.6 = 0.667 clear.
                         double prob3 = (1 - prob2) / (2 - prob1 - prob2);
                         double prob4 = (1 - prob1) / (2 - prob1 - prob2);
-                        sw1.WriteLine((i + 1) + "," + A[i] + "," + B[i] + "," + C[i] + "," + D[i] + "," + prob1 + "," + prob2 + "," + prob3 + "," + prob4);
+                        sw1.WriteLine((i + 1) + "," + cToC[i] + "," + cToO[i] + "," + oToC[i] + "," + oToO[i] + "," + prob1 + "," + prob2 + "," + prob3 + "," + prob4);
                     }
                 }
             }
