@@ -1742,27 +1742,27 @@ namespace RAD_CONVERT
                 {
                     if (i % 24 == 0)
                     {
-                        bool check2 = true;
+                        bool unchanged = true;
                         // Output class: 0 if all 24 hours are clear, 10 if all are overcast, and 5
                         // if mixed; note the flag is inverted (cc true = clear).
-                        bool basis2 = cc[i];
+                        bool firstClear = cc[i];
                         for (int j = 1; j < 24; j++)
                         {
-                            if (basis2 != cc[i + j])
-                                check2 = false;
+                            if (firstClear != cc[i + j])
+                                unchanged = false;
                         }
-                        int val2;
+                        int dayCC;
 
-                        if (check2 == false)
-                            val2 = 5;
+                        if (unchanged == false)
+                            dayCC = 5;
                         else
                         {
-                            if (basis2)
-                                val2 = 0;
+                            if (firstClear)
+                                dayCC = 0;
                             else
-                                val2 = 10;
+                                dayCC = 10;
                         }
-                        sw2.WriteLine(time.ToShortDateString() + "," + val2);
+                        sw2.WriteLine(time.ToShortDateString() + "," + dayCC);
                     }
 
 
@@ -1791,12 +1791,12 @@ namespace RAD_CONVERT
                         swd.Write("0,0,0,0,");
                     }
 
-                    int val;
+                    int hourCC;
                     if (cc[i])
-                        val = 0;
+                        hourCC = 0;
                     else
-                        val = 10;
-                    swd.WriteLine(val);
+                        hourCC = 10;
+                    swd.WriteLine(hourCC);
 
                     time = time.AddHours(1);
                     if (time.Month == 2 && time.Day == 29)
